@@ -1,0 +1,19 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Holds only data and has no behavior. loadedLayout is a plain serialized flag.
+/// </summary>
+public class Readme : ScriptableObject
+{
+    public Texture2D icon;
+    public string title;
+    public Section[] sections;
+    public bool loadedLayout;
+
+    [Serializable]
+    public class Section
+    {
+        public string heading, text, linkText, url;
+    }
+}
