@@ -313,10 +313,10 @@ public class SlidingDoorController : MonoBehaviour
             default:
                 {
                     var d = (door != null) ? door : transform;
-                    // In Auto mode a door at local x ≥ 0 gets -1 and a door left of center gets
-                    // +1. With the default localOutward = right, each door therefore moves toward
-                    // the center line.
-                    return (d.localPosition.x >= 0f) ? -1f : 1f;
+                    // In Auto mode a door left of center (local x < 0) gets -1 and a door at
+                    // local x ≥ 0 gets +1, so with the default localOutward = right each door
+                    // moves away from the center line.
+                    return (d.localPosition.x >= 0f) ? 1f : -1f;
                 }
         }
     }
