@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public struct Keyframe
     {
-        public float time, value, inTangent, outTangent;
+        internal float time, value, inTangent, outTangent;
 
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
