@@ -150,7 +150,7 @@ namespace UnityEngine
         static float Wrap(float rad)
         {
             float d = rad * Mathf.Rad2Deg % 360f;
-            return d < 0f ? d + 360f : d;
+            return d < 0f ? d + 360f : Math.Abs(d); // never -0
         }
     }
 
