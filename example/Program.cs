@@ -128,7 +128,7 @@ static class Program
         int moves = from == to ? 0 : 10;
         for (int i = 0; i <= moves + 1; i++)
         {
-            Vector2 p = i > moves ? to : from + (to - from) * (moves == 0 ? 0f : (float)i / moves);
+            Vector2 p = i > moves ? to : from + (to - from) * (i / Math.Max(moves, 1f));
             if (!touch) Host.SetMouse(p, i <= moves);
             else Host.AddTouch(0, p, i == 0 ? TouchPhase.Began : i > moves ? TouchPhase.Ended : TouchPhase.Moved);
             Host.Step();
