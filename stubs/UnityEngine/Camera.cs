@@ -13,9 +13,7 @@ namespace UnityEngine
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         // The first enabled camera on an active object tagged "MainCamera".
-        public static Camera main => Host.objects
-            .Where(g => g.activeInHierarchy && g.tag == "MainCamera")
-            .SelectMany(g => g.components).OfType<Camera>().FirstOrDefault(c => c.enabled);
+        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera");
 
         // Kept as set until ResetProjectionMatrix; else the perspective of the pixel rect's aspect.
         public Matrix4x4 projectionMatrix

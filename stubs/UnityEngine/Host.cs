@@ -105,14 +105,19 @@ namespace UnityEngine
             Send(b, live ? "OnEnable" : "OnDisable");
         }
 
-        // Leaves edit mode, then wakes every active object.
-        public static void Play()
+        static void DisableAll()
         {
             foreach (var b in Behaviours().Where(b => b.live))
             {
                 b.live = false;
                 Send(b, "OnDisable");
             }
+        }
+
+        // Leaves edit mode, then wakes every active object.
+        public static void Play()
+        {
+            DisableAll();
             Application.isPlaying = true;
             foreach (var b in Behaviours()) Refresh(b);
         }
@@ -142,7 +147,7 @@ namespace UnityEngine
                 if (!c.owner.gameObject.activeInHierarchy || !c.routine.MoveNext()) coroutines.Remove(c);
             }
 
-            foreach (var cam in Behaviours().OfType<Camera>().Where(c => c.enabled && c.gameObject.activeInHierarchy))
+            foreach (var cam in Object.FindObjectsOfType<Camera>().Where(c => c.enabled))
                 foreach (var b in cam.gameObject.components.OfType<Behaviour>().Where(b => b.live)) Send(b, "OnPreCull");
 
             Input.wasHeld = Input.held;
@@ -184,11 +189,7 @@ namespace UnityEngine
         // Leaves play mode: OnDisable, OnDestroy, then every object compares equal to null.
         public static void EndScene()
         {
-            foreach (var b in Behaviours().Where(b => b.live))
-            {
-                b.live = false;
-                Send(b, "OnDisable");
-            }
+            DisableAll();
             foreach (var b in Behaviours().Where(b => b.awoken)) Send(b, "OnDestroy");
             foreach (var c in objects.SelectMany(g => g.components)) c.destroyed = true;
             foreach (var g in objects) g.destroyed = true;

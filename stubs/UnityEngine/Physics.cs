@@ -50,9 +50,8 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
             hitInfo = default;
-            var hits = from g in Host.objects
-                       where g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0
-                       from c in g.components.OfType<Collider>()
+            var hits = from c in Object.FindObjectsOfType<Collider>()
+                       where (layerMask & (1 << c.gameObject.layer)) != 0
                        where !c.isTrigger || queryTriggerInteraction == QueryTriggerInteraction.Collide
                        let d = c.Cast(ray)
                        where d.HasValue && d.Value <= maxDistance
