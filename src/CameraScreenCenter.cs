@@ -54,9 +54,9 @@ public class CameraScreenCenter : MonoBehaviour
         cam.ResetProjectionMatrix();
 
         // Maps 0..1 screen position to a clip-space shift; focus (0.5, 0.75) gives shiftX 0 and
-        // shiftY 0.5.
-        float shiftX = (focusNormalized.x - 0.5f) * 2f;
-        float shiftY = (focusNormalized.y - 0.5f) * 2f;
+        // shiftY -0.5, as a point on the view axis is drawn at minus the shift.
+        float shiftX = (0.5f - focusNormalized.x) * 2f;
+        float shiftY = (0.5f - focusNormalized.y) * 2f;
 
         var m = cam.projectionMatrix;
         m[0, 2] = shiftX;

@@ -163,17 +163,13 @@ public class OrbitCamera : MonoBehaviour
         // Mouse (PC) - use unscaled time for ignore window
         if (Input.GetMouseButton(0))
         {
-            // These returns exit Update entirely, so the camera position is also not updated
-            // during the ignore window.
-            if (Time.unscaledTime < _ignoreInputUntil)
-                return; // ignore input while panel is closing
-
-            // If the user recently closed a panel, ignore mouse motion until they release the pointer
-            if (_ignoreUntilMouseRelease)
-                return;
+            // Ignored input only skips the mouse orbit; the camera below still follows the target.
+            bool ignoreMouse = Time.unscaledTime < _ignoreInputUntil // ignore input while panel is closing
+                // If the user recently closed a panel, ignore mouse motion until they release the pointer
+                || _ignoreUntilMouseRelease;
 
             // NEW: only start dragging once pointer moved past threshold to avoid tiny jumps after click
-            if (_isPointerDown && !_isDragging)
+            if (!ignoreMouse && _isPointerDown && !_isDragging)
             {
                 // Distance from the press point, not per-frame motion, so slow drags still start
                 // once the total passes the threshold.
@@ -183,14 +179,10 @@ public class OrbitCamera : MonoBehaviour
                     _isDragging = true;
                     if (debugEnable) Debug.Log($"[OrbitCamera] Drag started after moving {moveDist:0.0}px");
                 }
-                else
-                {
-                    // not dragging yet — ignore small movements (this prevents a slight rotation jump)
-                    return;
-                }
+                // else not dragging yet — ignore small movements (this prevents a slight rotation jump)
             }
 
-            if (_isDragging)
+            if (!ignoreMouse && _isDragging)
             {
                 // Scaled by deltaTime on top of the axis delta; at sensitivity 120 and multiplier
                 // 5 an axis value of 1 at 60 fps turns 10 degrees.
@@ -263,10 +255,14 @@ public class OrbitCamera : MonoBehaviour
             _originalProjection = _cam.projectionMatrix;
             _projSaved = true;
         }
+        // The saved projection follows the camera's aspect, so a rotation or resize does not
+        // stretch the image.
+        _originalProjection[0, 0] = _originalProjection[1, 1] / _cam.aspect;
 
         // shift a copy of the saved original projection vertically
         Matrix4x4 p = _originalProjection;
-        float shiftY = projectionVerticalOffset;
+        // A point on the view axis is drawn at minus [1,2], so the image moves up by the offset.
+        float shiftY = -projectionVerticalOffset;
         p[0, 2] += 0f;
         p[1, 2] += shiftY;
         _cam.projectionMatrix = p;

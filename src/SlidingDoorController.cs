@@ -277,9 +277,9 @@ public class SlidingDoorController : MonoBehaviour
         Vector3 up      = localUp.sqrMagnitude      > 0.0001f ? localUp.normalized      : Vector3.zero;
 
         Gizmos.color = Color.yellow;
-        // basePos is a local position, so it is converted through the parent. The gizmo preview
-        // ignores phase offsets.
-        Vector3 prev = ((door.parent) ? door.parent.TransformPoint(basePos) : door.TransformPoint(basePos));
+        // basePos is a local position, so it is converted through the parent; with no parent it is
+        // already in world space. The gizmo preview ignores phase offsets.
+        Vector3 prev = ((door.parent) ? door.parent.TransformPoint(basePos) : basePos);
 
         for (int i = 1; i <= 20; i++)
         {
@@ -296,7 +296,7 @@ public class SlidingDoorController : MonoBehaviour
                           + back    * (slideDistance   * backSign * backK)
                           + up      * (liftDistance    * liftK);
 
-            Vector3 pos = (door.parent) ? door.parent.TransformPoint(local) : door.TransformPoint(local);
+            Vector3 pos = (door.parent) ? door.parent.TransformPoint(local) : local;
             Gizmos.DrawLine(prev, pos);
             prev = pos;
         }
@@ -315,8 +315,10 @@ public class SlidingDoorController : MonoBehaviour
                     var d = (door != null) ? door : transform;
                     // In Auto mode a door left of center (local x < 0) gets -1 and a door at
                     // local x ≥ 0 gets +1, so with the default localOutward = right each door
-                    // moves away from the center line.
-                    return (d.localPosition.x >= 0f) ? 1f : -1f;
+                    // moves away from the center line. In play the side is read from the closed
+                    // pose, so it holds while the door moves.
+                    float x = Application.isPlaying ? _baseLocalPos.x : d.localPosition.x;
+                    return (x >= 0f) ? 1f : -1f;
                 }
         }
     }

@@ -53,6 +53,13 @@ public class CameraTests : SceneTest
         Host.AddTouch(0, new Vector2(800f, 500f), TouchPhase.Moved);
         Frames(30);
         Assert.True(Mathf.Abs(cam.transform.position.x - x) > 1f);
+
+        // A press held short of the drag threshold does not stop the camera following the car.
+        Host.SetMouse(new Vector2(500f, 500f), true);
+        Host.Step();
+        car.transform.position = new Vector3(3f, 0f, 5f);
+        Frames(2);
+        Assert.Equal(10f, Vector3.Distance(cam.transform.position, new Vector3(3f, 1f, 5f)), 3);
     }
 
     [Fact]
@@ -78,9 +85,17 @@ public class CameraTests : SceneTest
         Host.Play();
         Host.Step();
 
-        Assert.Equal(0.3f, cam.projectionMatrix[1, 2], 5);
+        // A positive offset moves the image up: a point on the view axis is drawn at minus [1,2].
+        Assert.Equal(-0.1f, cam.projectionMatrix[1, 2], 5);
+
+        // Turned to portrait after the projection was saved, the image keeps the screen's aspect.
+        float tall = cam.projectionMatrix[1, 1] * 1920f / 1080f;
+        cam.gameObject.AddComponent<PortraitAndTopHalfSetup>();
+        Host.Step();
+        Assert.Equal(tall, cam.projectionMatrix[0, 0], 4);
         orbit.enabled = false;
         Assert.Equal(0.1f, cam.projectionMatrix[1, 2], 5);
+        Assert.Equal(tall, cam.projectionMatrix[0, 0], 4);
     }
 
     [Fact]
@@ -92,16 +107,18 @@ public class CameraTests : SceneTest
         cam.projectionMatrix = other;
         var center = cam.gameObject.AddComponent<CameraScreenCenter>();
         Assert.Equal(0f, cam.projectionMatrix[0, 2]);
-        Assert.Equal(0.5f, cam.projectionMatrix[1, 2], 5);
+        Assert.Equal(-0.5f, cam.projectionMatrix[1, 2], 5);
         Assert.NotEqual(5f, cam.projectionMatrix[2, 3]);
+        // The point straight ahead is drawn at the focus, the middle of the upper half.
+        Near(new Vector3(0f, 0f, 1f), cam.ScreenPointToRay(new Vector3(960f, 810f, 0f)).direction.normalized);
 
         center.focusNormalized = new Vector2(0.75f, 0.25f);
         Host.Validate(center);
-        Assert.Equal(0.5f, cam.projectionMatrix[0, 2], 5);
-        Assert.Equal(-0.5f, cam.projectionMatrix[1, 2], 5);
+        Assert.Equal(-0.5f, cam.projectionMatrix[0, 2], 5);
+        Assert.Equal(0.5f, cam.projectionMatrix[1, 2], 5);
         center.focusNormalized = new Vector2(0.5f, 1f);
         Host.Step();
-        Assert.Equal(1f, cam.projectionMatrix[1, 2], 5);
+        Assert.Equal(-1f, cam.projectionMatrix[1, 2], 5);
 
         // The aspect of the reset projection follows the screen.
         float wide = cam.projectionMatrix[0, 0];
@@ -109,7 +126,7 @@ public class CameraTests : SceneTest
         cam.gameObject.AddComponent<PortraitAndTopHalfSetup>();
         Host.Step();
         Assert.Equal(wide * 1920f * 1920f / (1080f * 1080f), cam.projectionMatrix[0, 0], 3);
-        Assert.Equal(1f, cam.projectionMatrix[1, 2], 5);
+        Assert.Equal(-1f, cam.projectionMatrix[1, 2], 5);
 
         center.enabled = false;
         Assert.Equal(0f, cam.projectionMatrix[1, 2]);

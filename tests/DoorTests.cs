@@ -58,6 +58,24 @@ public class DoorTests : SceneTest
     }
 
     [Fact]
+    public void SlidingDoorKeepsItsAutoSideWhileItCrossesTheCentreLine()
+    {
+        // Set to step left, as the tooltip allows, the door passes x = 0 on its way out.
+        var door = SlidingDoor("DoorRight", 0.5f, Make("Car", Vector3.zero));
+        Set(door, "outwardDistance", -1f);
+        Host.Play();
+        Host.Step();
+
+        door.Open();
+        for (int i = 0; i < 50; i++)
+        {
+            Host.Step();
+            Assert.True(door.transform.localPosition.x <= 0.5f, $"x is {door.transform.localPosition.x}");
+        }
+        Near(new Vector3(-0.5f, 0f, 10f), door.transform.localPosition);
+    }
+
+    [Fact]
     public void SlidingDoorStartsOpenWithLiftAndTilt()
     {
         var door = SlidingDoor("DoorRight", 1f, Make("Car", Vector3.zero));

@@ -12,6 +12,9 @@ namespace UnityEngine
 
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
+        // The pixel rect's width over its height.
+        public float aspect => rect.width * Screen.width / (rect.height * Screen.height);
+
         // The first enabled camera on an active object tagged "MainCamera".
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera");
 
@@ -22,7 +25,6 @@ namespace UnityEngine
             {
                 if (_projection.HasValue) return _projection.Value;
                 float f = 1f / (float)Math.Tan(FieldOfView * Mathf.Deg2Rad / 2f);
-                float aspect = rect.width * Screen.width / (rect.height * Screen.height);
                 var p = new Matrix4x4();
                 p[0, 0] = f / aspect;
                 p[1, 1] = f;
