@@ -61,10 +61,10 @@ public class OrbitCamera : MonoBehaviour
     private bool _panelWasOpenLastFrame = false;
     private float _ignoreInputUntil = 0f; // Zeit (Time.time / Time.unscaledTime), bis zu der Eingabe ignoriert wird
 
-    // NEW: when enabled, we ignore mouse input until release after UI closed (prevents reusing same click)
+    // When enabled, we ignore mouse input until release after UI closed (prevents reusing same click)
     private bool _ignoreUntilMouseRelease = false;
 
-    // NEW: drag-start handling to avoid click -> small drag right after finger down
+    // Drag-start handling to avoid click -> small drag right after finger down
     private bool _isPointerDown = false;
     private bool _isDragging = false;
     [Tooltip("Minimum pixel movement before a press is considered a drag (prevents click -> small unintended swipe)")]
@@ -152,7 +152,7 @@ public class OrbitCamera : MonoBehaviour
 
         Vector2 drag = Vector2.zero;
 
-        // --- NEU: Mouse press detection ---
+        // --- Mouse press detection ---
         if (Input.GetMouseButtonDown(0))
         {
             _isPointerDown = true;
@@ -168,7 +168,7 @@ public class OrbitCamera : MonoBehaviour
                 // If the user recently closed a panel, ignore mouse motion until they release the pointer
                 || _ignoreUntilMouseRelease;
 
-            // NEW: only start dragging once pointer moved past threshold to avoid tiny jumps after click
+            // Only start dragging once pointer moved past threshold to avoid tiny jumps after click
             if (!ignoreMouse && _isPointerDown && !_isDragging)
             {
                 // Distance from the press point, not per-frame motion, so slow drags still start
@@ -193,7 +193,7 @@ public class OrbitCamera : MonoBehaviour
             }
         }
 
-        // --- NEU: Mouse button released -> reset drag state ---
+        // --- Mouse button released -> reset drag state ---
         if (Input.GetMouseButtonUp(0))
         {
             _isPointerDown = false;
