@@ -262,9 +262,7 @@ public class OrbitCamera : MonoBehaviour
         // shift a copy of the saved original projection vertically
         Matrix4x4 p = _originalProjection;
         // A point on the view axis is drawn at minus [1,2], so the image moves up by the offset.
-        float shiftY = -projectionVerticalOffset;
-        p[0, 2] += 0f;
-        p[1, 2] += shiftY;
+        p[1, 2] -= projectionVerticalOffset;
         _cam.projectionMatrix = p;
     }
 

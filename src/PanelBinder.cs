@@ -420,7 +420,6 @@ public class PanelBinder : MonoBehaviour
     // Instance-level check used by static helper
     private bool HasBindingInstance(Transform t)
     {
-        var b = ResolveBindingFromHit(t);
-        return b != null;
+        return ResolveBindingFromHit(t) != null;
     }
 }
