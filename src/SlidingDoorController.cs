@@ -252,9 +252,9 @@ public class SlidingDoorController : MonoBehaviour
         {
             // closing: invert the phase so outward finishes EARLIER in the closing timeline
             // and back phase runs appropriately
-            float clampedT = 1f - t; // timeline reversed
+            float reversedT = 1f - t; // timeline reversed
             // t=1 maps to u=0 here, so the returned value is 1 at the start of the close.
-            float u = (clampedT - offset) / Mathf.Max(1f - offset, 0.0001f);
+            float u = (reversedT - offset) / Mathf.Max(1f - offset, 0.0001f);
             u = Mathf.Clamp01(u);
 
             // keep same direction as opening for curve evaluation (so curve shapes match)
